@@ -9,16 +9,16 @@ using Xunit;
 public class KNmUnestTests : IDisposable
 {
     ServiceHost g_host;
-    string g_puerto;
+    int g_puerto;
     KNmUnest g_kactus;
 
     public KNmUnestTests()
     {
         TcpListener libre = new TcpListener(IPAddress.Loopback, 0);
         libre.Start();
-        g_puerto = ((IPEndPoint)libre.LocalEndpoint).Port.ToString();
+        g_puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
         libre.Stop();
-        g_host = KNmUnestWCF.Servicio.Abrir(int.Parse(g_puerto));
+        g_host = KNmUnestWCF.Servicio.Abrir(g_puerto);
         object datos;
         string error;
         g_kactus = Cliente();
@@ -29,7 +29,7 @@ public class KNmUnestTests : IDisposable
     KNmUnest Cliente()
     {
         KNmUnest kactus = new KNmUnest();
-        kactus.Set_Appserver("localhost", g_puerto);
+        kactus.Set_Appserver("localhost", g_puerto.ToString());
         return kactus;
     }
 
@@ -117,14 +117,14 @@ public class KNmUnestTests : IDisposable
     public void Sesion_caida_se_abre_de_nuevo_con_el_login_guardado()
     {
         g_host.Close();
-        g_host = KNmUnestWCF.Servicio.Abrir(int.Parse(g_puerto));
+        g_host = KNmUnestWCF.Servicio.Abrir(g_puerto);
         object parametros = DBNull.Value, propietario = null, datos;
         int registros;
         g_kactus.AS_GetRecords("Cargos", -1, out registros, 0, null, ref parametros, ref propietario);
         g_kactus.Generic(DBNull.Value, out datos);
         Assert.Equal("ana", ((object[])datos)[0]);
         g_host.Close();
-        g_host = KNmUnestWCF.Servicio.Abrir(int.Parse(g_puerto));
+        g_host = KNmUnestWCF.Servicio.Abrir(g_puerto);
         COMException e = Assert.Throws<COMException>(() => g_kactus.Generic(DBNull.Value, out datos));
         Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", e.Message);
     }
