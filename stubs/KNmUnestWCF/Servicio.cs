@@ -24,7 +24,7 @@ namespace KNmUnestWCF
         public static ServiceHost Abrir(int pPuerto)
         {
             ServiceHost host = new ServiceHost(typeof(Servicio));
-            host.AddServiceEndpoint(typeof(IKNmUnestWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + pPuerto + "/IKNmUnestWCF");
+            host.AddServiceEndpoint(typeof(IKNmUnestWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + pPuerto + "/IKNmUnestWCF");
             host.Open();
             return host;
         }
