@@ -12,7 +12,7 @@ namespace KNmUnestBD
     [ComVisible(true)]
     public interface IKNmUnest
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -32,7 +32,7 @@ namespace KNmUnestBD
         IKNmUnestWCF com = null;
         object g_data_in = null, g_data_out = null;
         string g_Txterror;
-        string g_valueA, g_valueB;
+        string g_servidor, g_puerto;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KNmUnest()
@@ -41,7 +41,7 @@ namespace KNmUnestBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             int resultado = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (resultado == 1)
             {
@@ -49,11 +49,11 @@ namespace KNmUnestBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IKNmUnestWCF>(valueA, valueB).Channel;
+            g_servidor = servidor;
+            g_puerto = puerto;
+            com = new ServiceWrapper<IKNmUnestWCF>(servidor, puerto).Channel;
         }
 
         #region == IAppServer ==
