@@ -423,8 +423,7 @@ namespace KNmUnestBD
             {
                 object[] datos;
                 datos = (object[])pDataIN;
-                int res = com.GenerarRMT(datos);
-                return res;
+                return com.GenerarRMT(datos);
             }
             catch (FaultException e)
             {
